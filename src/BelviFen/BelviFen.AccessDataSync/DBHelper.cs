@@ -11,7 +11,7 @@ namespace BelviFen.AccessDataSync
 {
     public class DBHelper
     {
-        private static string connectString = "BelviFen.db";
+        private static string connectString = "Data Source=BelviFen.db";
         public static string ConnectString
         {
             set { connectString = value; }
