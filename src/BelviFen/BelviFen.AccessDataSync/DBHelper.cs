@@ -201,9 +201,8 @@ namespace BelviFen.AccessDataSync
                 {
                     try
                     {
-                        int count = entities.Count;
                         //通过for循环读取对象集合
-                        for (int i = 0, j = count; i < j; i++)
+                        for (int i = 0; i < entities.Count; i++)
                         {
                             if (!session.Contains(entities[i]))
                                 //添加进数据库
@@ -277,9 +276,8 @@ namespace BelviFen.AccessDataSync
                 {
                     try
                     {
-                        int count = entities.Count;
                         //通过for循环读取对象集合
-                        for (int i = 0, j = count; i < j; i++)
+                        for (int i = 0; i < entities.Count; i++)
                         {
                             //添加进数据库
                             session.Update(entities[i]);
@@ -349,9 +347,8 @@ namespace BelviFen.AccessDataSync
                 {
                     try
                     {
-                        int count = entities.Count;
                         //通过for循环读取对象集合
-                        for (int i = 0, j = count; i < j; i++)
+                        for (int i = 0; i < entities.Count; i++)
                         {
                             //添加进数据库
                             session.Delete(entities[i]);
