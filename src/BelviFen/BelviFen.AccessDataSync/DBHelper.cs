@@ -173,8 +173,7 @@ namespace BelviFen.AccessDataSync
                     try
                     {
                         //获取集合
-                        IList<T> list = session.QueryOver<T>().List();
-                        return list;
+                        return session.QueryOver<T>().List();
                     }
                     catch (HibernateException e)
                     {
