@@ -867,7 +867,7 @@ namespace BelviFen.AccessDataSync
 
         private Company getDefaultCompany()
         {
-            return new List<Company>(DBHelper.GetEntityAll<Company>()).FirstOrDefault();
+            return DBHelper.GetEntityAll<Company>().FirstOrDefault();
         }
 
         #endregion
